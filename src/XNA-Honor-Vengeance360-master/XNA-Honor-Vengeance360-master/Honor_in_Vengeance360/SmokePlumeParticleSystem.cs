@@ -1,0 +1,35 @@
+#region Using Statements
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+#endregion
+
+namespace Particle3DSample
+{
+    /// <summary>
+    /// Grey smoke rising from a damaged ship.
+    /// </summary>
+    public class SmokePlumeParticleSystem : ParticleSystem
+    {
+        public SmokePlumeParticleSystem(Game game, ContentManager content)
+            : base(game, content)
+        {
+            textureName = "smoke";
+            maxParticles = 600;
+            duration = TimeSpan.FromSeconds(3);
+            emitterVelocitySensitivity = 1.0f;
+            minHorizontalVelocity = 0;
+            maxHorizontalVelocity = 150;
+            minVerticalVelocity = 300;
+            maxVerticalVelocity = 600;
+            gravity = new Vector3(0, 0, 0);
+            minStartSize = 300;
+            maxStartSize = 500;
+            minEndSize = 1500;
+            maxEndSize = 2500;
+            color = Color.DarkGray;
+            blendState = BlendState.NonPremultiplied;
+        }
+    }
+}
