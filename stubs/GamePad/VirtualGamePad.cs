@@ -1,7 +1,8 @@
 // Stand-in for an Xbox 360 controller: this machine has no gamepad and no /dev/input.
 // It attaches an SDL virtual game controller inside the running game's process, so that
 // Game1's own GamePad.GetState calls read the buttons, stick and trigger set here.
-// Make it after the Game (MonoGame starts SDL in the Game's constructor).
+// Make it after the Game (MonoGame starts SDL in the Game's constructor). A change is seen at the
+// game's next GamePad.GetState; plugging in or out at the next frame's event poll.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -40,6 +41,9 @@ namespace Honor_in_Vengeance
 
         [DllImport(Sdl)]
         static extern void SDL_JoystickClose(IntPtr joystick);
+
+        [DllImport(Sdl)]
+        static extern void SDL_JoystickUpdate();
 
         [DllImport(Sdl)]
         static extern int SDL_JoystickDetachVirtual(int deviceIndex);
@@ -106,11 +110,13 @@ namespace Honor_in_Vengeance
         public void Press(Buttons button)
         {
             SDL_JoystickSetVirtualButton(joystick, buttonNumbers[button], 1);
+            SDL_JoystickUpdate();
         }
 
         public void Release(Buttons button)
         {
             SDL_JoystickSetVirtualButton(joystick, buttonNumbers[button], 0);
+            SDL_JoystickUpdate();
         }
 
         /// <summary>
@@ -120,6 +126,7 @@ namespace Honor_in_Vengeance
         {
             SDL_JoystickSetVirtualAxis(joystick, LeftX, ToAxis(position.X));
             SDL_JoystickSetVirtualAxis(joystick, LeftY, ToAxis(-position.Y));
+            SDL_JoystickUpdate();
         }
 
         /// <summary>
@@ -129,6 +136,7 @@ namespace Honor_in_Vengeance
         {
             float value = MathHelper.Clamp(amount, 0, 1) * 65535 - 32768;
             SDL_JoystickSetVirtualAxis(joystick, RightTrigger, (short)Math.Round(value));
+            SDL_JoystickUpdate();
         }
 
         static short ToAxis(float value)
