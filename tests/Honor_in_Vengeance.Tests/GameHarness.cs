@@ -50,6 +50,15 @@ namespace Honor_in_Vengeance.Tests
             finally
             {
                 harness.pad.Dispose();
+                // Keep OpenAL up for the next game: shut down, it would hand this game's buffer and source
+                // ids to the next one while their finalizers still delete them. Stop the sounds instead.
+                Type pool = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool");
+                foreach (SoundEffectInstance sound in new List<SoundEffectInstance>((List<SoundEffectInstance>)pool.GetField("_playingInstances", Private).GetValue(null)))
+                {
+                    sound.Stop();
+                }
+                FieldInfo soundState = typeof(SoundEffect).GetField("_systemState", Private);
+                soundState.SetValue(null, System.Enum.ToObject(soundState.FieldType, 0));
                 game.Dispose();
                 // Only one Game at a time: drop the disposed GL contexts (MonoGame issue 7353).
                 FieldInfo contexts = typeof(GraphicsDevice).GetField("_disposeContexts", Private);
@@ -57,9 +66,6 @@ namespace Honor_in_Vengeance.Tests
                 {
                     ((IList)contexts.GetValue(null)).Clear();
                 }
-                // Disposing the game shut OpenAL down: let the next game start it again.
-                FieldInfo soundState = typeof(SoundEffect).GetField("_systemState", Private);
-                soundState.SetValue(null, System.Enum.ToObject(soundState.FieldType, 0));
                 Guide.IsTrialMode = true;
             }
             if (driver.error != null)

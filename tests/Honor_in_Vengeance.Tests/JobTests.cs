@@ -171,6 +171,8 @@ namespace Honor_in_Vengeance.Tests
                 Assert.InRange(most, 2, 5);
                 Assert.Equal(1, h.Get<int>("enemiesDestroyed"));
                 Assert.Contains(h.Playing(), n => n == "explosion1" || n == "explosion2");
+                // The last one of the wave is gone: a new wave came.
+                Assert.Equal(150, h.Get<int>("numOfAliveEnemies"));
                 yield return 20;
                 Assert.Equal(0, h.Count("projectiles"));
                 Assert.True(Live(h.Get<ParticleSystem>("explosionParticles")) > 0);
@@ -322,6 +324,91 @@ namespace Honor_in_Vengeance.Tests
                 Assert.Equal("mainMenu", h.Mode);
                 h.AssertCue("music", "menumusic");
             }
+        }
+
+        [Fact]
+        public void MainMenu_ExitQuits()
+        {
+            IEnumerable<int> Scenario(GameHarness h)
+            {
+                foreach (int wait in h.ToMainMenu()) yield return wait;
+                foreach (int wait in h.Tap(Buttons.DPadRight)) yield return wait;
+                foreach (int wait in h.Tap(Buttons.A)) yield return wait;
+                yield return 30;
+            }
+            Assert.False(GameHarness.Run(Scenario).finished);
+        }
+
+        [Fact]
+        public void FullVersion_HardcoreStartsOnFourHealthAndASkipsTheScene()
+        {
+            GameHarness.Run(h => Scenario(h), bought: true);
+            IEnumerable<int> Scenario(GameHarness h)
+            {
+                foreach (int wait in h.ToMainMenu()) yield return wait;
+                foreach (int wait in h.Tap(Buttons.A)) yield return wait;
+                foreach (int wait in h.Tap(Buttons.DPadDown)) yield return wait;
+                Assert.Equal(2, h.Get<int>("selectedMenuItem"));
+                foreach (int wait in h.Tap(Buttons.A)) yield return wait;
+                Assert.Equal(2, h.Get<int>("difficulty"));
+                foreach (int wait in h.Tap(Buttons.A)) yield return wait;
+                Assert.Equal("gameMode", h.Mode);
+                Assert.Equal(4, h.Ship.health);
+            }
+        }
+
+        [Fact]
+        public void Pause_StartResumesAndAPulledPadPauses()
+        {
+            GameHarness.Run(h => Scenario(h));
+            IEnumerable<int> Scenario(GameHarness h)
+            {
+                foreach (int wait in h.ToBattle()) yield return wait;
+                foreach (int wait in h.Tap(Buttons.Start)) yield return wait;
+                foreach (int wait in h.Tap(Buttons.Start)) yield return wait;
+                Assert.Equal("gameMode", h.Mode);
+                Assert.False(h.Get<Cue>("music").IsPaused);
+                h.pad.Detach();
+                yield return 5;
+                Assert.Equal("pauseMenu", h.Mode);
+            }
+        }
+
+        [Fact]
+        public void Enemies_CollisionsHurtAfterTheFirstTriggerPullAndTheHitEnemyEscapes()
+        {
+            GameHarness.Run(h => Scenario(h));
+            IEnumerable<int> Scenario(GameHarness h)
+            {
+                foreach (int wait in h.ToBattle(triggerPulled: false)) yield return wait;
+                h.OnlyEnemy(new Vector3(0, 400, 0), 3);
+                yield return 2;
+                Assert.Equal(6, h.Ship.health);
+                Assert.Equal(3, h.Enemies[0].health);
+                h.Set("playerIsANoob", 0);
+                yield return 1;
+                Assert.Equal(5, h.Ship.health);
+                Assert.Equal(2, h.Enemies[0].health);
+                Assert.Equal(1, h.Enemies[0].accelerateEscape);
+                yield return 2;
+                Assert.True(h.Enemies[0].thrust > 0.5f);
+            }
+        }
+
+        [Fact]
+        public void PurchaseScreen_BQuits()
+        {
+            IEnumerable<int> Scenario(GameHarness h)
+            {
+                foreach (int wait in h.ToBattle()) yield return wait;
+                h.Set("enemiesDestroyed", 35);
+                h.OnlyEnemy(new Vector3(0, 400, 0), 1);
+                yield return 3;
+                Assert.Equal("purchaseScreen", h.Mode);
+                h.pad.Press(Buttons.B);
+                yield return 30;
+            }
+            Assert.False(GameHarness.Run(Scenario).finished);
         }
 
         internal static int Live(ParticleSystem system)
