@@ -212,6 +212,16 @@ namespace Honor_in_Vengeance.Tests
             enemies[0].isActive = true;
         }
 
+        /// <summary>
+        /// Brings the kill count to one short of a number and rams the one enemy left, on 1 health, to reach it.
+        /// </summary>
+        public IEnumerable<int> RamTheLastEnemy(int kills)
+        {
+            Set("enemiesDestroyed", kills - 1);
+            OnlyEnemy(new Vector3(0, 400, 0), 1);
+            yield return 3;
+        }
+
         #endregion
 
         /// <summary>

@@ -255,10 +255,8 @@ namespace Honor_in_Vengeance.Tests
             IEnumerable<int> Scenario(GameHarness h)
             {
                 foreach (int wait in h.ToBattle()) yield return wait;
-                h.Set("enemiesDestroyed", 35);
                 h.Ship.health = 4;
-                h.OnlyEnemy(new Vector3(0, 400, 0), 1);
-                yield return 3;
+                foreach (int wait in h.RamTheLastEnemy(36)) yield return wait;
                 Assert.Equal(36, h.Get<int>("enemiesDestroyed"));
                 Assert.Equal(4, h.Ship.health);
                 Assert.Equal(2, h.Get<int>("storyObjective"));
@@ -282,9 +280,7 @@ namespace Honor_in_Vengeance.Tests
             IEnumerable<int> Scenario(GameHarness h)
             {
                 foreach (int wait in h.ToBattle()) yield return wait;
-                h.Set("enemiesDestroyed", 35);
-                h.OnlyEnemy(new Vector3(0, 400, 0), 1);
-                yield return 3;
+                foreach (int wait in h.RamTheLastEnemy(36)) yield return wait;
                 Assert.Equal("purchaseScreen", h.Mode);
                 Assert.True(h.Get<Cue>("music").IsPaused);
                 Assert.True(h.Get<Cue>("playerEngine").IsPaused);
@@ -305,9 +301,7 @@ namespace Honor_in_Vengeance.Tests
             IEnumerable<int> Scenario(GameHarness h)
             {
                 foreach (int wait in h.ToBattle()) yield return wait;
-                h.Set("enemiesDestroyed", 62);
-                h.OnlyEnemy(new Vector3(0, 400, 0), 1);
-                yield return 3;
+                foreach (int wait in h.RamTheLastEnemy(63)) yield return wait;
                 h.AssertCue("VO", "7");
                 Assert.Equal(3000, h.Get<int>("endTimer"));
                 h.Set("enemiesDestroyed", 71);
@@ -401,9 +395,7 @@ namespace Honor_in_Vengeance.Tests
             IEnumerable<int> Scenario(GameHarness h)
             {
                 foreach (int wait in h.ToBattle()) yield return wait;
-                h.Set("enemiesDestroyed", 35);
-                h.OnlyEnemy(new Vector3(0, 400, 0), 1);
-                yield return 3;
+                foreach (int wait in h.RamTheLastEnemy(36)) yield return wait;
                 Assert.Equal("purchaseScreen", h.Mode);
                 h.pad.Press(Buttons.B);
                 yield return 30;

@@ -25,9 +25,9 @@ public class XactWriter : Task
     {
         ("1", 4, false), ("2", 4, false), ("3", 4, false), ("4", 4, false), ("5", 4, false), ("6", 4, false), ("7", 4, false), ("8", 4, false),
         ("Battle Theme", 2, true), ("creditmusic", 55, false), ("criticaldamage", 2, false), ("damage50%", 2, false),
-        ("explosion1", 1.5, false), ("explosion2", 1.5, false), ("introscenebgmusic", 2, true), ("menumove", 0.3, false),
+        ("explosion1", 1.5, false), ("explosion2", 1.5, false), ("introscenebgmusic", 2, true), ("menumove", 0.5, false),
         ("menumusic", 2, true), ("pausemenuintro", 1, false), ("player_accelerate", 2, true), ("player_idle", 2, true),
-        ("ship_collide", 0.5, false), ("ship_collide_2", 0.5, false), ("ship_hit", 0.5, false), ("startpressed", 0.3, false),
+        ("ship_collide", 0.5, false), ("ship_collide_2", 0.5, false), ("ship_hit", 0.5, false), ("startpressed", 1, false),
         ("woklaser", 0.3, false), ("woklaser4", 0.3, false), ("woklaser6", 0.3, false),
     };
 
