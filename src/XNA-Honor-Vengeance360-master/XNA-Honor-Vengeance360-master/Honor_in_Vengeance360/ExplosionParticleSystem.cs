@@ -17,17 +17,17 @@ namespace Particle3DSample
         {
             textureName = "explosion";
             maxParticles = 400;
-            duration = TimeSpan.FromSeconds(1.5);
+            duration = TimeSpan.FromSeconds(1);
             emitterVelocitySensitivity = 1.0f;
-            minHorizontalVelocity = 2000;
-            maxHorizontalVelocity = 4000;
-            minVerticalVelocity = -2000;
-            maxVerticalVelocity = 2000;
+            minHorizontalVelocity = 500;
+            maxHorizontalVelocity = 1500;
+            minVerticalVelocity = -1000;
+            maxVerticalVelocity = 1000;
             gravity = new Vector3(0, 0, 0);
-            minStartSize = 700;
-            maxStartSize = 1000;
-            minEndSize = 2500;
-            maxEndSize = 3500;
+            minStartSize = 300;
+            maxStartSize = 500;
+            minEndSize = 1000;
+            maxEndSize = 1500;
             color = Color.White;
             blendState = BlendState.Additive;
         }

@@ -17,17 +17,17 @@ namespace Particle3DSample
         {
             textureName = "smoke";
             maxParticles = 600;
-            duration = TimeSpan.FromSeconds(4);
+            duration = TimeSpan.FromSeconds(3);
             emitterVelocitySensitivity = 1.0f;
             minHorizontalVelocity = 0;
-            maxHorizontalVelocity = 1500;
-            minVerticalVelocity = -1000;
-            maxVerticalVelocity = 1500;
+            maxHorizontalVelocity = 600;
+            minVerticalVelocity = -300;
+            maxVerticalVelocity = 600;
             gravity = new Vector3(0, -200, 0);
-            minStartSize = 1000;
-            maxStartSize = 1500;
-            minEndSize = 4000;
-            maxEndSize = 6000;
+            minStartSize = 500;
+            maxStartSize = 800;
+            minEndSize = 1500;
+            maxEndSize = 2500;
             color = Color.Gray;
             blendState = BlendState.NonPremultiplied;
         }

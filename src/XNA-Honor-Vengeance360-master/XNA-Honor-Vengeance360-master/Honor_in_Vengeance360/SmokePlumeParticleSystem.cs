@@ -21,13 +21,13 @@ namespace Particle3DSample
             emitterVelocitySensitivity = 1.0f;
             minHorizontalVelocity = 0;
             maxHorizontalVelocity = 150;
-            minVerticalVelocity = 300;
-            maxVerticalVelocity = 600;
+            minVerticalVelocity = 200;
+            maxVerticalVelocity = 400;
             gravity = new Vector3(0, 0, 0);
-            minStartSize = 300;
-            maxStartSize = 500;
-            minEndSize = 1500;
-            maxEndSize = 2500;
+            minStartSize = 100;
+            maxStartSize = 200;
+            minEndSize = 600;
+            maxEndSize = 1000;
             color = Color.DarkGray;
             blendState = BlendState.NonPremultiplied;
         }
