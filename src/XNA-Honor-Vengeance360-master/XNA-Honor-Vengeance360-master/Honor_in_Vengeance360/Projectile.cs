@@ -14,7 +14,7 @@ namespace Particle3DSample
         #region Fields
 
         // How long the projectile lives before it explodes.
-        public static readonly TimeSpan Fuse = TimeSpan.FromSeconds(0.25);
+        static readonly TimeSpan Fuse = TimeSpan.FromSeconds(0.25);
         const int TrailParticlesPerUpdate = 2;
         const int ExplosionParticles = 30;
         const int ExplosionSmokeParticles = 50;
