@@ -208,7 +208,7 @@ namespace Honor_in_Vengeance.Tests
         [Fact]
         public void GameOver_ShipExplodesAndTheMainMenuReturns()
         {
-            GameHarness.Run(h => Scenario(h), maxFrames: 3000);
+            GameHarness.Run(h => Scenario(h));
             IEnumerable<int> Scenario(GameHarness h)
             {
                 foreach (int wait in h.ToBattle()) yield return wait;

@@ -39,7 +39,7 @@ namespace Particle3DSample
         /// <summary>
         /// One live particle.
         /// </summary>
-        protected struct Particle
+        struct Particle
         {
             public Vector3 position;
             public Vector3 velocity;
@@ -49,10 +49,9 @@ namespace Particle3DSample
         }
 
         readonly ContentManager content;
-        protected Particle[] particles;
-        protected int liveCount;
+        Particle[] particles;
+        int liveCount;
 
-        Texture2D texture;
         BasicEffect effect;
         VertexPositionColorTexture[] vertices;
         short[] indices;
@@ -79,11 +78,10 @@ namespace Particle3DSample
 
         protected override void LoadContent()
         {
-            texture = content.Load<Texture2D>(textureName);
             effect = new BasicEffect(GraphicsDevice);
             effect.TextureEnabled = true;
             effect.VertexColorEnabled = true;
-            effect.Texture = texture;
+            effect.Texture = content.Load<Texture2D>(textureName);
             vertices = new VertexPositionColorTexture[maxParticles * 4];
             indices = new short[maxParticles * 6];
             for (int i = 0; i < maxParticles; i++)
