@@ -87,6 +87,26 @@ namespace Honor_in_Vengeance.Tests
             typeof(Game1).GetField(field, Private).SetValue(game, value);
         }
 
+        /// <summary>
+        /// Reads a field of a bullet in one of Game1's bullet lists.
+        /// </summary>
+        public T GetBullet<T>(string listField, int index, string field)
+        {
+            object bullet = Get<IList>(listField)[index];
+            return (T)bullet.GetType().GetField(field).GetValue(bullet);
+        }
+
+        /// <summary>
+        /// Sets a field of a bullet in one of Game1's bullet lists.
+        /// </summary>
+        public void SetBullet(string listField, int index, string field, object value)
+        {
+            IList bullets = Get<IList>(listField);
+            object bullet = bullets[index];
+            bullet.GetType().GetField(field).SetValue(bullet, value);
+            bullets[index] = bullet;
+        }
+
         public string Mode
         {
             get { return Get<string>("gameMode"); }

@@ -177,6 +177,19 @@ namespace Honor_in_Vengeance.Tests
                 Assert.Equal(0, h.Count("projectiles"));
                 Assert.True(Live(h.Get<ParticleSystem>("explosionParticles")) > 0);
                 Assert.True(Live(h.Get<ParticleSystem>("explosionSmokeParticles")) > 0);
+                // A bullet that runs out on the frame it meets an enemy hits it and goes, alone.
+                h.Get<System.Collections.IList>("bulletList").Clear();
+                h.OnlyEnemy(new Vector3(0, 0, 30000), 2);
+                foreach (int wait in h.Tap(Buttons.A)) yield return wait;
+                Assert.Equal(1, h.Count("bulletList"));
+                Vector3 from = h.GetBullet<Vector3>("bulletList", 0, "position");
+                yield return 1;
+                Vector3 to = h.GetBullet<Vector3>("bulletList", 0, "position");
+                h.Enemies[0].position = to + (to - from);
+                h.SetBullet("bulletList", 0, "timer", 100);
+                yield return 1;
+                Assert.Equal(0, h.Count("bulletList"));
+                Assert.Equal(1, h.Enemies[0].health);
             }
         }
 
@@ -202,6 +215,19 @@ namespace Honor_in_Vengeance.Tests
                 h.Set("playerIsANoob", 0);
                 yield return 50;
                 Assert.True(h.Ship.health < 6);
+                // An enemy bullet that runs out on the frame it hits the ship costs one health and goes, alone.
+                System.Collections.IList bullets = h.Get<System.Collections.IList>("enemyBulletList");
+                while (bullets.Count > 1) bullets.RemoveAt(0);
+                h.Set("lastEnemyBulletTime", double.MaxValue);
+                h.Ship.health = 6;
+                Vector3 from = h.GetBullet<Vector3>("enemyBulletList", 0, "position");
+                yield return 1;
+                Vector3 to = h.GetBullet<Vector3>("enemyBulletList", 0, "position");
+                h.SetBullet("enemyBulletList", 0, "position", h.Ship.Position + Vector3.Up * 400 - (to - from));
+                h.SetBullet("enemyBulletList", 0, "timer", 100);
+                yield return 1;
+                Assert.Equal(5, h.Ship.health);
+                Assert.Equal(0, h.Count("enemyBulletList"));
             }
         }
 

@@ -2596,7 +2596,8 @@ namespace Honor_in_Vengeance
                                     }
                                 }
                             }
-                            bulletList.RemoveAt(i);
+                            if (bullet.timer > 0)
+                                bulletList.RemoveAt(i);
                             break;
                         }
                     }
@@ -2831,7 +2832,8 @@ namespace Honor_in_Vengeance
                             deathSound = soundBank.GetCue("explosion2");
                         deathSound.Play();
                     }
-                    enemyBulletList.RemoveAt(i);
+                    if (bullet.timer > 0)
+                        enemyBulletList.RemoveAt(i);
                     break;
                 }
             }
