@@ -906,7 +906,7 @@ namespace Honor_in_Vengeance
                                 bulletPosition = Vector3.Transform(bulletPosition, world);
                                 EnemyBullet temp;
                                 temp.position = bulletPosition;
-                                temp.rotation = enemyList[i].direction;
+                                temp.direction = enemyList[i].direction;
                                 temp.timer = 9000;
                                 enemyBulletList.Add(temp);
                                 if (enemyList[i].canon == 1)
@@ -1258,7 +1258,7 @@ namespace Honor_in_Vengeance
                         bulletPosition = Vector3.Transform(bulletPosition, ship.World);
                         Bullet temp;
                         temp.position = bulletPosition;
-                        temp.rotation = ship.Direction;
+                        temp.direction = ship.Direction;
                         temp.timer = 6000;
                         temp.size = 40;
                         bulletList.Add(temp);
@@ -2346,14 +2346,14 @@ namespace Honor_in_Vengeance
         }
 
         /// <summary>
-        /// Moves the specified vector distance units in the forward direction based on the specified roation.
+        /// Moves the specified vector distance units along the specified direction.
         /// </summary>
         /// <param name="position">Vector that is being moved.</param>
-        /// <param name="rotationQuat">The rotation which configures the forward direction.</param>
+        /// <param name="direction">The direction to move along.</param>
         /// <param name="speed">The distance to be moved.</param>
-        private void MoveForward(ref Vector3 position, Vector3 rotationQuat, float speed)
+        private void MoveForward(ref Vector3 position, Vector3 direction, float speed)
         {
-            position = position + rotationQuat * speed;
+            position = position + direction * speed;
         }
 
         /// <summary>
@@ -2481,7 +2481,7 @@ namespace Honor_in_Vengeance
         private struct Bullet
         {
             public Vector3 position;
-            public Vector3 rotation;
+            public Vector3 direction;
             public int timer;
             public int size;
         }
@@ -2491,7 +2491,7 @@ namespace Honor_in_Vengeance
         private struct EnemyBullet
         {
             public Vector3 position;
-            public Vector3 rotation;
+            public Vector3 direction;
             public int timer;
         }
 
@@ -2505,7 +2505,7 @@ namespace Honor_in_Vengeance
             for (int i = 0; i < bulletList.Count; i++)
             {
                 Bullet bullet = bulletList[i];
-                MoveForward(ref bullet.position, bullet.rotation, moveSpeed * 2.0f);
+                MoveForward(ref bullet.position, bullet.direction, moveSpeed * 2.0f);
                 bullet.timer -= 100;
                 bulletList[i] = bullet;
 
@@ -2760,7 +2760,7 @@ namespace Honor_in_Vengeance
             for (int i = 0; i < enemyBulletList.Count; i++)
             {
                 EnemyBullet bullet = enemyBulletList[i];
-                MoveForward(ref bullet.position, bullet.rotation, moveSpeed * 2.0f);
+                MoveForward(ref bullet.position, bullet.direction, moveSpeed * 2.0f);
                 bullet.timer -= 100;
                 enemyBulletList[i] = bullet;
 
