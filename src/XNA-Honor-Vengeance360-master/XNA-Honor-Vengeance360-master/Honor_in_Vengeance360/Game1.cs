@@ -356,7 +356,7 @@ namespace Honor_in_Vengeance
                     camera.NearPlaneDistance = 10.0f;
                     camera.FarPlaneDistance = 1000000.0f;
 
-                    camera.AspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / (float)graphics.GraphicsDevice.Viewport.Height;
+                    camera.AspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / graphics.GraphicsDevice.Viewport.Height;
 
                     UpdateCameraChaseTarget();
 
@@ -2156,8 +2156,6 @@ namespace Honor_in_Vengeance
             if (gameMode == "pauseMenu")
             {
                 spriteBatch.Begin();
-                DepthStencilState depthBufferState = new DepthStencilState();
-                depthBufferState.DepthBufferEnable = false;
                 spriteBatch.Draw(pauseScreen, pauseMonitorPosition, Color.White);
                 if (gamer == null)
                 {
@@ -2189,8 +2187,6 @@ namespace Honor_in_Vengeance
             if (gameMode == "purchaseScreen")
             {
                 spriteBatch.Begin();
-                DepthStencilState depthBufferState = new DepthStencilState();
-                depthBufferState.DepthBufferEnable = false;
                 spriteBatch.Draw(purchaseScreen, Vector2.Zero, Color.White);
                 spriteBatch.End();
             }
@@ -2737,20 +2733,14 @@ namespace Honor_in_Vengeance
         /// </summary>
         private void UpdateSmokePlume(Vector3 position, Vector3 offset, bool isPlayer)
         {
-            Vector3 smokePos;
             if (!isPlayer)
             {
-                smokePos = position;
-                smokePos += offset;
-                smokePlumeParticles.AddParticle(smokePos, Vector3.Zero);
+                smokePlumeParticles.AddParticle(position + offset, Vector3.Zero);
             }
 
             if (isPlayer)
             {
-                smokePos = offset;
-                smokePos =
-                    Vector3.Transform(smokePos, ship.World);
-                smokePlumeParticles.AddParticle(smokePos, Vector3.Zero);
+                smokePlumeParticles.AddParticle(Vector3.Transform(offset, ship.World), Vector3.Zero);
 
             }
         }
