@@ -662,7 +662,7 @@ namespace Honor_in_Vengeance
                     screenText2 = "";
                     screenText3 = "";
                 }
-                if (textLine == 7) { screenText = ""; ;  }
+                if (textLine == 7) { screenText = ""; }
 
                 introTimer -= 1;
                 if (introTimer > 500)
@@ -692,7 +692,7 @@ namespace Honor_in_Vengeance
                     ship.Reset();
                     UpdateCameraChaseTarget();
                     camera.Reset(); 
-                    if (difficulty == 2) { ship.health = 4; ; } else { ship.health = 6; }
+                    if (difficulty == 2) { ship.health = 4; } else { ship.health = 6; }
                     gameToMenuTimer = 2000;
                     fadeOut = 1;
                     fadeActive = 1;
