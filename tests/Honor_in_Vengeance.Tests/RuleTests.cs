@@ -11,7 +11,7 @@ using Xunit;
 namespace Honor_in_Vengeance.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on.
+    /// The rules the parts of the game rest on.
     /// </summary>
     public class RuleTests
     {
@@ -217,14 +217,14 @@ namespace Honor_in_Vengeance.Tests
                     smoke.AddParticle(Vector3.Zero, Vector3.Zero);
                 }
                 smoke.Update(Frame(2.9));
-                Assert.Equal(10, JobTests.Live(smoke));
+                Assert.Equal(10, GameTests.Live(smoke));
                 smoke.Update(Frame(0.2));
-                Assert.Equal(0, JobTests.Live(smoke));
+                Assert.Equal(0, GameTests.Live(smoke));
                 for (int i = 0; i < 700; i++)
                 {
                     smoke.AddParticle(Vector3.Zero, Vector3.Zero);
                 }
-                Assert.Equal(600, JobTests.Live(smoke));
+                Assert.Equal(600, GameTests.Live(smoke));
             }
         }
 
@@ -240,13 +240,13 @@ namespace Honor_in_Vengeance.Tests
                 ParticleSystem trail = h.Get<ParticleSystem>("projectileTrailParticles");
                 Projectile projectile = new Projectile(explosion, smoke, trail, new Vector3(0, 550, -500));
                 Assert.True(projectile.Update(Frame(0.1)));
-                Assert.True(JobTests.Live(trail) > 0);
-                Assert.Equal(0, JobTests.Live(explosion));
+                Assert.True(GameTests.Live(trail) > 0);
+                Assert.Equal(0, GameTests.Live(explosion));
                 Assert.False(projectile.Update(Frame(0.2)));
-                int fire = JobTests.Live(explosion);
-                Assert.True(fire > 0 && JobTests.Live(smoke) > 0);
+                int fire = GameTests.Live(explosion);
+                Assert.True(fire > 0 && GameTests.Live(smoke) > 0);
                 Assert.False(projectile.Update(Frame(0.1)));
-                Assert.Equal(fire, JobTests.Live(explosion));
+                Assert.Equal(fire, GameTests.Live(explosion));
             }
         }
 

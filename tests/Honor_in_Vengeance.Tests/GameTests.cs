@@ -11,9 +11,9 @@ using Xunit;
 namespace Honor_in_Vengeance.Tests
 {
     /// <summary>
-    /// One test a job, each through the real Game1 and the virtual pad.
+    /// One test for each part of the game, each through the real Game1 and the virtual pad.
     /// </summary>
-    public class JobTests
+    public class GameTests
     {
         [Fact]
         public void Start_LoadsEverythingAndEscapeQuits()
