@@ -228,6 +228,17 @@ namespace Honor_in_Vengeance.Tests
                 yield return 1;
                 Assert.Equal(5, h.Ship.health);
                 Assert.Equal(0, h.Count("enemyBulletList"));
+                // On 1 health the ship trails smoke from above and behind it, an enemy from above it.
+                h.pad.SetLeftStick(new Vector2(1, 0.5f));
+                yield return 30;
+                h.pad.SetLeftStick(Vector2.Zero);
+                yield return 2;
+                ParticleSystem smoke = h.Get<ParticleSystem>("smokePlumeParticles");
+                h.Ship.health = 1;
+                h.Enemies[0].health = 1;
+                yield return 1;
+                Assert.InRange(Vector3.Distance(Particle(smoke, 0), Vector3.Transform(new Vector3(0, 500, 600), h.Ship.World)), 0, 20);
+                Assert.InRange(Vector3.Distance(Particle(smoke, 1), h.Enemies[0].position + new Vector3(0, 500, 0)), 0, 20);
             }
         }
 
@@ -432,6 +443,12 @@ namespace Honor_in_Vengeance.Tests
         internal static int Live(ParticleSystem system)
         {
             return (int)typeof(ParticleSystem).GetField("liveCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(system);
+        }
+
+        static Vector3 Particle(ParticleSystem system, int index)
+        {
+            object particle = ((System.Array)typeof(ParticleSystem).GetField("particles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(system)).GetValue(index);
+            return (Vector3)particle.GetType().GetField("position").GetValue(particle);
         }
     }
 }
